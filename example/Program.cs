@@ -11,7 +11,7 @@ namespace Example
         {
             Registry.RegisterAll();
             Engine.Boot(0);
-            Engine.Frame();
+            Engine.Run(0.1f);
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {

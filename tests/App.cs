@@ -30,7 +30,7 @@ namespace Tests
             foreach (var (n, v) in settings) Environment.SetEnvironmentVariable(n, v);
             Registry.RegisterAll();
             Engine.Boot(buildIndex);
-            Engine.Frame();
+            Engine.Run(0.1f);
         }
 
         /// <summary>From the start, logs in on the Login scene as a user of the stand-in server, then waits
@@ -43,6 +43,14 @@ namespace Tests
 
         /// <summary>Clicks a main menu item (Conversation, Configs, EditIxneno, Gaming) and waits out the transition.</summary>
         public static void Open(string item) => Do("click " + item, "wait 2.5");
+
+        /// <summary>A GET on the stand-in server with this session's token.</summary>
+        public static string Server(string path)
+        {
+            var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Add("token", PlayerPrefs.GetString("token"));
+            return client.GetStringAsync(Environment.GetEnvironmentVariable("STANDIN_SERVER") + path).Result;
+        }
 
         public static void Do(params string[] commands) { foreach (string c in commands) Driver.Run(c); }
         public static GameObject Find(string name) => Driver.Find(name);
