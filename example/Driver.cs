@@ -78,6 +78,8 @@ namespace Example
             GameObject go = Find(name);
             if (go == null) { Console.WriteLine(name + ": not found"); return; }
             var facts = new List<string> { go.activeInHierarchy ? "active" : "inactive" };
+            Text inner = go.GetComponent<Text>() == null ? go.GetComponentInChildren<Text>() : null;
+            if (inner != null) facts.Add(inner.name + " text \"" + inner.text + "\"");
             foreach (Component c in go.GetComponents<Component>())
                 switch (c)
                 {
@@ -91,7 +93,7 @@ namespace Example
                     case Animator a: facts.Add("animator [" + a.Describe() + "]"); break;
                     case ParticleSystem p: facts.Add(p.isPlaying ? "particles playing" : "particles stopped"); break;
                     case AudioSource s: facts.Add("audio " + (s.clip ? s.clip.name : "none") + (s.isPlaying ? " playing" : "") + ", volume " + s.volume.ToString("0.##")); break;
-                    case RectTransform r: facts.Add("at " + r.anchoredPosition + ", scale " + r.localScale); break;
+                    case RectTransform r: facts.Add("at " + r.anchoredPosition + ", scale " + r.localScale + (r.sizeDelta.y > 0 ? ", height " + r.sizeDelta.y : "")); break;
                     case Transform t: facts.Add("at " + t.position); break;
                 }
             Console.WriteLine(name + ": " + string.Join("; ", facts));
