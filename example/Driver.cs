@@ -73,6 +73,8 @@ namespace Example
 
         static Vector2 ScreenOf(GameObject go) => Camera.main != null ? Camera.main.WorldToScreenPoint(go.transform.position) : (Vector2)go.transform.position;
 
+        static string Name(Sprite s) => !s ? "none" : s.name != "" ? s.name : "(picture " + s.texture.width + "x" + s.texture.height + ")";
+
         static void Show(string name)
         {
             GameObject go = Find(name);
@@ -85,8 +87,9 @@ namespace Example
                 {
                     case Text t: facts.Add("text \"" + t.text + "\""); if (t.color != Color.white) facts.Add("text colour " + t.color); break;
                     case InputField f: facts.Add("input \"" + f.text + "\""); break;
-                    case Image i: facts.Add("sprite " + (i.sprite ? i.sprite.name : "none") + ", colour " + i.color + (i.fillAmount < 1 ? ", fill " + i.fillAmount.ToString("0.##") : "") + (i.enabled ? "" : ", disabled")); break;
-                    case SpriteRenderer s: facts.Add("sprite " + (s.sprite ? s.sprite.name : "none")); break;
+                    case Image i: facts.Add("sprite " + Name(i.sprite) + ", colour " + i.color + (i.fillAmount < 1 ? ", fill " + i.fillAmount.ToString("0.##") : "") + (i.enabled ? "" : ", disabled")); break;
+                    case RawImage r: facts.Add("picture " + (r.texture ? r.texture.width + "x" + r.texture.height : "none")); break;
+                    case SpriteRenderer s: facts.Add("sprite " + Name(s.sprite)); break;
                     case Slider s: facts.Add("slider " + s.value.ToString("0.##")); break;
                     case Button b: facts.Add(b.interactable ? "interactable" : "not interactable"); break;
                     case CanvasGroup g: facts.Add("alpha " + g.alpha); break;
