@@ -37,6 +37,9 @@ namespace Example
             return c;
         }
 
+        /// <summary>A blank placeholder sprite from Resources/Sprites (the art is missing).</summary>
+        public static Sprite Art(string name) => Resources.Load<Sprite>("Sprites/" + name);
+
         public static Text Label(string name, Transform parent, string text = "") => Ui(name, parent).With<Text>(t => t.text = text);
 
         /// <summary>A button wired in the inspector to target.method(args).</summary>

@@ -9,8 +9,6 @@ namespace Example.Scenes
 {
     public static class Config
     {
-        static Sprite Art(string n) => Resources.Load<Sprite>("Sprites/" + n);
-
         public static void Register()
         {
             Engine.RegisterScene("Config", 4, Scene);

@@ -20,8 +20,6 @@ namespace Example.Scenes
             void Start() => name = prefix + GetComponentInChildren<Text>().text;
         }
 
-        static Sprite Art(string n) => Resources.Load<Sprite>("Sprites/" + n);
-
         public static void Register() => Engine.RegisterScene("EditIxneno", 5, Scene);
 
         /// <summary>A prefab button running T.method, with a label (and the group's picture).</summary>

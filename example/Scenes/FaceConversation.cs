@@ -9,8 +9,6 @@ namespace Example.Scenes
 {
     public static class FaceConversation
     {
-        static Sprite Art(string n) => Resources.Load<Sprite>("Sprites/" + n);
-
         public static void Register() => Engine.RegisterScene("FaceConversation", 6, Scene);
 
         static void Scene()

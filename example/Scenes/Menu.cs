@@ -94,7 +94,6 @@ namespace Example.Scenes
             foreach (string n in new[] { "Black", "Stars1", "Stars4" }) Ui(n, background, typeof(Image));
             SupportAnimeCall support = canvas.gameObject.With<SupportAnimeCall>(s => s.trBackground = all);
             anim.AddEvent("logOut", true, 1f, support.CameraLogOut);
-            Sprite Art(string n) => Resources.Load<Sprite>("Sprites/" + n);
             OpenAp open = control.With<OpenAp>(o =>
             {
                 o.aluno = PlayerPrefs.GetInt("aluno") == 1;
