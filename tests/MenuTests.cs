@@ -12,9 +12,10 @@ namespace Tests
         [Fact]
         public void StatusBarShowsWifiClockAndBattery()
         {
+            string before = DateTime.Now.ToShortTimeString();
             App.LogIn(settings: ("STANDIN_BATTERY", "0.5"));
             Assert.Equal("Sprites/WithWifi", App.Get<Image>("WifiLogo").sprite.name);
-            Assert.Equal(DateTime.Now.ToShortTimeString(), App.Get<Text>("Hour").text);
+            Assert.Contains(App.Get<Text>("Hour").text, new[] { before, DateTime.Now.ToShortTimeString() }); // the minute may turn meanwhile
             Assert.Equal(new Vector2(0, -12.5f), ((RectTransform)App.Find("MaskB").transform).anchoredPosition);
             Assert.Equal(new Vector2(0, 12.5f), ((RectTransform)App.Find("MaskB2").transform).anchoredPosition);
             Assert.Equal(Color.white, App.Get<Image>("Battery").color);
@@ -150,6 +151,9 @@ namespace Tests
             Assert.Equal(new Vector3(165, -135), App.Find("cvText").transform.localPosition);
             Assert.Equal("Conversation", App.Get<Text>("cvText").text);
             Assert.Equal(0f, App.Get<Animator>("Canvas").GetLayerWeight(4));
+            App.Do("drag Content 250", "wait 1");
+            Assert.Equal("Go to class", App.Get<Text>("settingsText").text);
+            Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Exception"));
         }
 
         [Fact]

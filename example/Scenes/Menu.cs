@@ -82,12 +82,13 @@ namespace Example.Scenes
 
         static void SampleScene()
         {
-            GameObject control = Go("Controller");
-            control.With<WriteFile>();
-            control.With<ChangeOrientation>();
+            // The canvas comes first in the hierarchy, so the carousel starts before OpenAp renames Status.
             Transform canvas = Ui("Canvas", null, typeof(Animator)).transform;
             Animator anim = canvas.GetComponent<Animator>();
             Ui("Canvas - Background", null, typeof(Canvas), typeof(Animator));
+            GameObject control = Go("Controller");
+            control.With<WriteFile>();
+            control.With<ChangeOrientation>();
             // The login background the menu takes over (SupportAnimeCall.EndAnimeLoad moves it).
             Transform all = Ui("All", canvas, typeof(Image), typeof(Mask)).transform;
             Transform background = Ui("Background", all).transform;
