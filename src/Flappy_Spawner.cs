@@ -21,7 +21,7 @@ public class Flappy_Spawner : MonoBehaviour
 
     public static Flappy_Spawner instance;
     /// <summary>
-    /// Statics read by every moving obstacle. speeed is reset to 1 on restart.
+    /// Statics read by every moving obstacle. speeed is reset to 1 when a round starts and on restart.
     /// </summary>
     public static float speeed = 1f;
     public static float perkSpeed = 0f;
@@ -49,6 +49,10 @@ public class Flappy_Spawner : MonoBehaviour
     }
     private void Start()
     {
+        // Each round starts as RestartLevel leaves one: base speed, no perk, nothing moving before the first press.
+        speeed = 1f;
+        perkSpeed = 0f;
+        Flappy_Control.ended = true;
         objPlayerActive = Instantiate(playerPrefab);
         objPlayerActive.transform.position = (Vector2) new Vector2(-6.5f, 0);
         StartCoroutine(SpawnObjects());

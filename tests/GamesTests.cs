@@ -21,7 +21,6 @@ namespace Tests
         /// <summary>From the start to a game through its sign on the map (flyer at x -5, virus at 5).</summary>
         static void Play(float signX)
         {
-            Flappy_Control.ended = true; Flappy_Spawner.speeed = 1; Flappy_Spawner.perkSpeed = 0; // a fresh app's statics
             App.LogIn();
             App.Open("Gaming");
             Walk(signX, 2);
@@ -216,6 +215,12 @@ namespace Tests
             App.Do("release", "click PauseBtn", "click PauseMenuBtn", "wait 0.5");
             Assert.True(App.Loaded("Gaming"));
             Assert.Equal(1, Time.timeScale);
+
+            Walk(-5, 2);
+            App.Do("click StartBtn", "wait 2");
+            Assert.Equal(1, Flappy_Spawner.speeed);
+            Assert.Equal(new Vector3(-6.5f, 0, 0), Bird.position);
+            Assert.Equal(2, GameObject.FindGameObjectsWithTag("FlappyLimit").Length); // nothing moves before the first press
         }
     }
 }
