@@ -7,6 +7,14 @@ namespace Example
 {
     public static class Build
     {
+        /// <summary>Host-side only, for the driver: names a clone after its label ("Group Eyes", "Option Heart",
+        /// "Micro Mic B"), since every clone of a prefab is otherwise named alike.</summary>
+        public class Named : MonoBehaviour
+        {
+            public string prefix;
+            void Start() => name = prefix + GetComponentInChildren<Text>().text;
+        }
+
         /// <summary>A scene object (or, inside Engine.AsPrefab, a prefab object) with the given components.</summary>
         public static GameObject Go(string name, Transform parent = null, params Type[] components)
         {

@@ -30,7 +30,7 @@ public class SettingsTests
         Assert.Equal(new[] { "Mic A", "Mic B" }, Rows.Cast<Transform>().Select(r => r.GetComponentInChildren<Text>().text));
         Assert.Equal("Sprites/MicChosen", Sprite(1));
         Assert.Contains("\"micro\":\"1\"", App.Server("/api/robot/info/1001"));
-        App.Do("click MicroChoose(Clone)");
+        App.Do("click Micro Mic A");
         Assert.Equal("Sprites/MicChosen Sprites/MicNotChosen 0", Sprite(0) + " " + Sprite(1) + " " + File.ReadAllText(Micro));
         Assert.Contains("\"micro\":\"0\"", App.Server("/api/robot/info/1001"));
         App.Do("click BtnBack");

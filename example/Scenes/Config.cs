@@ -16,6 +16,7 @@ namespace Example.Scenes
             {
                 GameObject row = Ui("MicroChoose", null, typeof(Image));
                 row.With<Button>().onClick.AddPersistent(row.With<MicroOption>(), "ClickOnThis");
+                row.With<Named>(n => n.prefix = "Micro ");
                 Label("Text", row.transform);
                 return row;
             });

@@ -12,14 +12,6 @@ namespace Example.Scenes
 {
     public static class EditIxneno
     {
-        /// <summary>Host-side only, for the driver: names a clone after its label ("Group Eyes", "Option Heart"),
-        /// since every clone of a prefab is otherwise named alike.</summary>
-        public class Named : MonoBehaviour
-        {
-            public string prefix;
-            void Start() => name = prefix + GetComponentInChildren<Text>().text;
-        }
-
         public static void Register() => Engine.RegisterScene("EditIxneno", 5, Scene);
 
         /// <summary>A prefab button running T.method, with a label (and the group's picture).</summary>
