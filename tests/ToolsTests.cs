@@ -50,8 +50,9 @@ namespace Tests
             File.SetUnixFileMode(script, (UnixFileMode)0b111_101_101);
             App.Start(4, ("STANDIN_ASSETS", assets));
             App.Do("click BtnRunShell");
-            for (int i = 0; i < 50 && !File.Exists(Path.Combine(assets, "ran.txt")); i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal("ran\n", File.ReadAllText(Path.Combine(assets, "ran.txt")));
+            string Ran() => File.Exists(Path.Combine(assets, "ran.txt")) ? File.ReadAllText(Path.Combine(assets, "ran.txt")) : "";
+            for (int i = 0; i < 50 && Ran() != "ran\n"; i++) System.Threading.Thread.Sleep(100); // the script runs on its own
+            Assert.Equal("ran\n", Ran());
         }
     }
 }
