@@ -149,7 +149,6 @@ namespace UnityEngine
                 case UnityPlayer + ".currentActivity": return StandIn.Phone.Activity;
                 case Intent + ".FLAG_ACTIVITY_NEW_TASK": return 0x10000000;
                 case Toast + ".LENGTH_LONG": return 1;
-                case Toast + ".LENGTH_SHORT": return 0;
             }
             throw new AndroidJavaException("java.lang.NoSuchFieldError: no static field with name='" + field + "' in class " + cls);
         }
@@ -181,11 +180,7 @@ namespace UnityEngine
                 case Intent + ".addFlags": self["flags"] = (int)self["flags"] | Arg<int>(a, 0); return self;
                 case Intent + ".setFlags": self["flags"] = Arg<int>(a, 0); return self;
                 case Intent + ".addCategory": ((List<string>)self["categories"]).Add(Arg<string>(a, 0)); return self;
-                case Intent + ".setAction": self["action"] = Arg<string>(a, 0); return self;
-                case Intent + ".setData": self["data"] = Arg<JavaObject>(a, 0); return self;
-                case Intent + ".putExtra": ((Dictionary<string, string>)self["extras"])[Arg<string>(a, 0)] = Arg<string>(a, 1); return self;
                 case Intent + ".getData": return self["data"];
-                case Intent + ".getAction": return self["action"];
                 case Intent + ".getStringExtra":
                     return ((Dictionary<string, string>)self["extras"]).TryGetValue(Arg<string>(a, 0) ?? "", out string extra) ? extra : null;
                 case Intent + ".toString": return Describe(self);
@@ -195,8 +190,6 @@ namespace UnityEngine
                     uri["text"] = Arg<string>(a, 0) ?? throw new AndroidJavaException("java.lang.NullPointerException: uriString");
                     return uri;
                 case Uri + ".toString": return self["text"];
-                case ComponentName + ".getPackageName": return self["package"];
-                case ComponentName + ".getClassName": return self["class"];
                 // --- toasts ---
                 case "static " + Toast + ".makeText":
                     var toast = new JavaObject(Toast);

@@ -37,7 +37,6 @@ namespace StandIn
 
         /// <summary>Every line the scripts log, in order.</summary>
         public static readonly List<string> Log = new List<string>();
-        public static event Action<string> Logged;
         public static bool QuitRequested { get; internal set; }
 
         public static void RegisterScene(string name, int buildIndex, Action build) => scenes[name] = (buildIndex, build);
@@ -46,7 +45,6 @@ namespace StandIn
         internal static void Write(string line, bool error)
         {
             Log.Add(line);
-            Logged?.Invoke(line);
             (error ? Console.Error : Console.Out).WriteLine(line);
         }
 
@@ -237,7 +235,6 @@ namespace StandIn
         // ---- scenes ----
         internal static bool Exists(string name) => scenes.ContainsKey(name);
         internal static string NameOf(int index) => scenes.FirstOrDefault(s => s.Value.index == index).Key;
-        internal static int IndexOf(string name) => scenes[name].index;
         internal static void Queue(Action op) => sceneOps.Add(op);
 
         internal static void LoadNow(string name, LoadSceneMode mode)
@@ -389,7 +386,7 @@ namespace StandIn
         /// <summary>Pointer events of the EventSystem on a UI object, sent to the first handler up the hierarchy.</summary>
         public static void Pointer<T>(GameObject go, Action<T, PointerEventData> call) where T : class
         {
-            var data = new PointerEventData { position = Input.mousePosition, pointerPress = go };
+            var data = new PointerEventData();
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 var handlers = t.gameObject.components.OfType<T>().Where(h => h is not Behaviour b || b.isActiveAndEnabled).ToList();

@@ -133,7 +133,6 @@ namespace UnityEngine
             isPlaying = true;
         }
 
-        public void Stop() { isPlaying = false; }
 
         public Color[] GetPixels()
         {
@@ -224,7 +223,6 @@ namespace UnityEngine
             endTime = (double)Time.realtimeSinceStartup + clip.length;
         }
 
-        public void Stop() { playing = false; }
     }
 
     /// <summary>

@@ -126,7 +126,6 @@ namespace UnityEngine.Networking
 
         public string url { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public CertificateHandler certificateHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
@@ -158,7 +157,7 @@ namespace UnityEngine.Networking
                 error = r.Code >= 400 ? "HTTP/1.1 " + r.Code.ToString(CultureInfo.InvariantCulture) + " " + r.Reason : null;
                 downloadHandler?.Receive(r.Body);
             }
-            var op = new UnityWebRequestAsyncOperation(this);
+            var op = new UnityWebRequestAsyncOperation();
             op.Complete();
             return op;
         }
@@ -166,14 +165,11 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             downloadHandler?.Dispose();
-            certificateHandler?.Dispose();
         }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
-        public UnityWebRequest webRequest { get; }
     }
 
     public abstract class DownloadHandler : IDisposable
@@ -202,7 +198,6 @@ namespace UnityEngine.Networking
         Texture2D decoded;
 
         public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
 
         /// <summary>The PNG/JPEG body as a texture; null when it is not a picture.</summary>
         public Texture2D texture { get { return decoded ??= Texture2D.Decode(data); } }
@@ -220,10 +215,9 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>Kept for scripts that subclass it; the stand-in never asks it.</summary>
-    public class CertificateHandler : IDisposable
+    public class CertificateHandler
     {
         protected virtual bool ValidateCertificate(byte[] certificateData) { return false; }
-        public void Dispose() { }
     }
 }
 
@@ -272,7 +266,6 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return false; } }
         public byte[] bytes { get { return result.Body; } }
-        public string text { get { return DownloadHandler.Decode(result.Body); } }
 
         public string error
         {

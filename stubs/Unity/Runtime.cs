@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float deltaTime => inFixedStep ? fixedDeltaTime * timeScale : delta;
         public static float unscaledDeltaTime => Frame;
         public static float time { get; private set; }
-        public static float unscaledTime => realtimeSinceStartup;
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
         internal static void Advance()
@@ -47,7 +46,7 @@ namespace UnityEngine
         internal static void Reset() { held = false; downFrame = upFrame = -1; mousePosition = Vector3.zero; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -70,7 +69,7 @@ namespace UnityEngine
         }
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, Landscape = 3 }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class Screen
@@ -81,7 +80,7 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
-    public enum BatteryStatus { Unknown, Charging, Discharging, NotCharging, Full }
+    public enum BatteryStatus { Charging = 1, Discharging }
 
     public static class SystemInfo
     {
@@ -118,11 +117,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value);
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is double or float ? Convert.ToSingle(v) : defaultValue;
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public static class Debug
@@ -140,7 +134,6 @@ namespace UnityEngine
             Error = (sender, args) => args.ErrorContext.Handled = true,
         };
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Lenient);
-        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj);
     }
 
     public static class Resources

@@ -6,7 +6,7 @@ using StandIn;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
+    public enum UnloadSceneOptions { UnloadAllEmbeddedSceneObjects = 1 }
 
     public class Scene
     {
@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         public string name { get; }
         public int buildIndex { get; }
         public bool isLoaded { get; internal set; } = true;
-        public GameObject[] GetRootGameObjects() => roots.ToArray();
     }
 
     public static class SceneManager
@@ -41,7 +40,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(sceneName, UnloadSceneOptions.None);
         public static AsyncOperation UnloadSceneAsync(string sceneName, UnloadSceneOptions options)
         {
             Scene scene = GetSceneByName(sceneName);
