@@ -221,13 +221,14 @@ public static class ServerApp
         {
             var parts = await Parts(req);
             var photos = new List<byte[]>();
+            var sizes = new List<string>();
             foreach (var name in new[] { "foto", "foto2", "foto3" })
             {
                 if (!parts.TryGetValue(name, out var b) || b.Length == 0) return J(new { status = 400, error = "Missing photo " + name }, 400);
-                if (Media.PngSize(b) is null) return J(new { status = 400, error = "Bad photo " + name }, 400);
+                if (Media.PngSize(b) is not { } size) return J(new { status = 400, error = "Bad photo " + name }, 400);
                 photos.Add(b);
+                sizes.Add($"{size.W}x{size.H}");
             }
-            var sizes = photos.Select(p => { var s = Media.PngSize(p)!.Value; return $"{s.W}x{s.H}"; }).ToArray();
             bool same = photos.All(p => p.AsSpan().SequenceEqual(photos[0]));
             return J(new { status = 200, photos = photos.Count, sizes, same });
         });
