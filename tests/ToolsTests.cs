@@ -50,7 +50,8 @@ namespace Tests
             File.SetUnixFileMode(script, (UnixFileMode)0b111_101_101);
             App.Start(4, ("STANDIN_ASSETS", assets));
             App.Do("click BtnRunShell");
-            string Ran() => File.Exists(Path.Combine(assets, "ran.txt")) ? File.ReadAllText(Path.Combine(assets, "ran.txt")) : "";
+            string ran = Path.Combine(assets, "ran.txt");
+            string Ran() => File.Exists(ran) ? File.ReadAllText(ran) : "";
             for (int i = 0; i < 50 && Ran() != "ran\n"; i++) System.Threading.Thread.Sleep(100); // the script runs on its own
             Assert.Equal("ran\n", Ran());
         }
