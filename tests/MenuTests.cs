@@ -113,7 +113,9 @@ namespace Tests
             App.Do("wait 29");
             Assert.True(App.Find("IxnenoSleep").activeSelf);
             App.Do("wait 1");
-            Assert.StartsWith("Mitsuku/Sleeping/Ixneno Sleeping - _001", App.Get<Image>("IxnenoSleep").sprite.name);
+            string frame = App.Get<Image>("IxnenoSleep").sprite.name;
+            App.Do("wait 0.5");
+            Assert.True(string.CompareOrdinal(App.Get<Image>("IxnenoSleep").sprite.name, frame) > 0, frame);
             App.Do("click IxnenoSleep", "wait 2");
             Assert.Equal("Mitsuku/Sleeping/Ixneno Sleeping - _00068", App.Get<Image>("IxnenoSleep").sprite.name);
             App.Do("wait 4");

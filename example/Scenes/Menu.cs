@@ -152,6 +152,7 @@ namespace Example.Scenes
             sleep.GetComponent<Button>().onClick.AddPersistent(sleeping, "StopNAwake");
             Ui("SleepFace", sleep.transform, typeof(Animator));
             Ui("EffectSleep", sleep.transform, typeof(Image));
+            sleep.SetActive(false); // hidden until the idle clip shows it, so its Start runs then
             anim.AddEvent("Open", true, 30f, () => { if (sleep && !anim.GetBool("IxnenoFace")) sleep.SetActive(true); });
         }
     }
