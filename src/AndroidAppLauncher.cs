@@ -81,11 +81,13 @@ public static class AndroidAppLauncher
     {
         // This method has no catch, so a Java error reaches the caller.
         using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-        using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
         {
+            // The runnable runs later, so it releases the activity itself once done with it.
+            AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
             // Toasts and dialogs must be built on the Android UI thread, not Unity's thread.
             activity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
             {
+                using (activity)
                 using (AndroidJavaClass toastClass = new AndroidJavaClass("android.widget.Toast"))
                 using (AndroidJavaObject toast = toastClass.CallStatic<AndroidJavaObject>(
                            "makeText", activity, message, toastClass.GetStatic<int>("LENGTH_LONG")))
@@ -104,10 +106,12 @@ public static class AndroidAppLauncher
         try
         {
             using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-            using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
             {
+                // The runnable runs later, so it releases the activity itself once done with it.
+                AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 activity.Call("runOnUiThread", new AndroidJavaRunnable(() =>
                 {
+                    using (activity)
                     using (AndroidJavaClass alertBuilderClass = new AndroidJavaClass("android.app.AlertDialog$Builder"))
                     using (AndroidJavaObject builder = new AndroidJavaObject("android.app.AlertDialog$Builder", activity))
                     {

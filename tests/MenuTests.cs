@@ -81,6 +81,7 @@ namespace Tests
             AndroidAppLauncher.ShowToast("Hello");
             AndroidAppLauncher.ShowNativeDialog("Title", "Body");
             AndroidAppLauncher.SendAppToBackground();
+            Engine.Frame(); // the UI thread runs what was posted to it
             Assert.Equal("Hello", Assert.Single(Phone.Toasts));
             Assert.Equal("Title - Body", Assert.Single(Phone.Dialogs));
             Assert.True(Phone.InBackground);

@@ -1,7 +1,8 @@
 // Stand-in of Unity's Android bridge (AndroidJavaObject, AndroidJavaClass) for running the app's
 // scripts off-engine. Instead of Java, calls reach a few plain stand-in classes: the Unity player
 // activity, intents, URIs, the package manager, toasts and alert dialogs. StandIn.Phone records
-// what the app asked the phone to do.
+// what the app asked the phone to do. As on a phone, a runnable given to runOnUiThread runs later, on
+// the UI thread (here after the frame), and a disposed reference is released: it stands for null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -55,7 +56,7 @@ namespace UnityEngine
             return Java.Convert<T>(Java.GetStatic(className, fieldName));
         }
 
-        public void Dispose() { }
+        public void Dispose() { instance = null; }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -163,7 +164,7 @@ namespace UnityEngine
                 case Activity + ".getIntent": return StandIn.Phone.LaunchIntent();
                 case Activity + ".getPackageManager": return StandIn.Phone.PackageManager;
                 case Activity + ".startActivity": StartActivity(Arg<JavaObject>(a, 0)); return null;
-                case Activity + ".runOnUiThread": Arg<AndroidJavaRunnable>(a, 0)?.Invoke(); return null;
+                case Activity + ".runOnUiThread": StandIn.Phone.uiThread.Add(Arg<AndroidJavaRunnable>(a, 0)); return null;
                 case Activity + ".moveTaskToBack":
                     StandIn.Phone.InBackground = true;
                     Debug.Log("moveTaskToBack: the app went to the background");
@@ -192,6 +193,7 @@ namespace UnityEngine
                 case Uri + ".toString": return self["text"];
                 // --- toasts ---
                 case "static " + Toast + ".makeText":
+                    if (a.Length == 0 || a[0] == null) throw new AndroidJavaException("java.lang.NullPointerException: makeText needs a Context");
                     var toast = new JavaObject(Toast);
                     toast["text"] = System.Convert.ToString(a.Length > 1 ? a[1] : null, CultureInfo.InvariantCulture);
                     return toast;
@@ -278,6 +280,7 @@ namespace StandIn
         internal static readonly List<string> startedIntents = new List<string>();
         internal static readonly List<string> toasts = new List<string>();
         internal static readonly List<string> dialogs = new List<string>();
+        internal static readonly List<AndroidJavaRunnable> uiThread = new List<AndroidJavaRunnable>();
         static JavaObject launchIntent;
         static string launchSettings;
 
@@ -302,6 +305,7 @@ namespace StandIn
             startedIntents.Clear();
             toasts.Clear();
             dialogs.Clear();
+            uiThread.Clear();
             InBackground = false;
             launchIntent = null;
         }
@@ -322,6 +326,15 @@ namespace StandIn
             launchIntent = Java.NewIntent(uri != null ? "android.intent.action.VIEW" : "android.intent.action.MAIN", uri);
             if (!string.IsNullOrEmpty(screen)) ((Dictionary<string, string>)launchIntent["extras"])["screen"] = screen;
             return launchIntent;
+        }
+
+        /// <summary>Runs the runnables posted to the UI thread; an exception in one is logged.</summary>
+        internal static void RunUiThread()
+        {
+            var posted = uiThread.ToArray();
+            uiThread.Clear();
+            foreach (AndroidJavaRunnable run in posted)
+                try { run?.Invoke(); } catch (Exception e) { Debug.LogException(e); }
         }
 
         /// <summary>Installed packages: the setting STANDIN_APPS, ';'-separated.</summary>

@@ -98,6 +98,7 @@ namespace StandIn
             Broadcast("LateUpdate");
             foreach (var t in timers.ToList())
                 if ((t.realtime ? Time.realtimeSinceStartup : Time.time) >= t.due - 1e-4f) { timers.Remove(t); t.act(); }
+            Phone.RunUiThread();
             FlushDestroys();
         }
 
