@@ -268,6 +268,11 @@ public class Conversation : MonoBehaviour
         yield return StartCoroutine(SendAudio());
 
         microAnime.SetBool("Loading", false);
+        if (clip == null)
+        {
+            BotaoMicrofone.SetActive(true);
+            yield break;
+        }
         source.Play();
 
         yield return new WaitForSecondsRealtime(.3f);
@@ -317,6 +322,8 @@ public class Conversation : MonoBehaviour
 
     IEnumerator SendAudio()
     {
+        // Only an answer received now sets clip again, so a failed request leaves none to play.
+        clip = null;
         string path = Application.persistentDataPath + "/tempAudio.wav";
         bool foundWay = false;
         while (!foundWay)

@@ -54,6 +54,25 @@ public class ConversationTests
     }
 
     [Fact]
+    public void FailedUploadBringsTheMicrophoneBackWithoutReplayingAnAnswer()
+    {
+        App.LogIn(settings: ("STANDIN_MIC_WAV", Tone(3)));
+        App.Open("Conversation");
+        string server = System.Environment.GetEnvironmentVariable("STANDIN_SERVER");
+        Animator face = App.Get<Animator>("Canvas - Conversation");
+        void Talk() => App.Do("down Micro", "wait 0.6", "up Micro", "wait 0.5");
+        System.Environment.SetEnvironmentVariable("STANDIN_SERVER", "http://127.0.0.1:1"); // unreachable
+        Talk(); // the first recording
+        Assert.True(App.Find("Micro").activeSelf && !face.GetBool("Talking"));
+        System.Environment.SetEnvironmentVariable("STANDIN_SERVER", server);
+        Talk();
+        App.Do("wait 1");
+        System.Environment.SetEnvironmentVariable("STANDIN_SERVER", "http://127.0.0.1:1");
+        Talk(); // after an answer
+        Assert.True(App.Find("Micro").activeSelf && !face.GetBool("Talking") && !App.Get<AudioSource>("Audio Source").isPlaying);
+    }
+
+    [Fact]
     public void QuietTalkOnAStaleMicChoiceUsesTheFirstMicAndShowsNoImage()
     {
         App.LogIn();
