@@ -27,12 +27,13 @@ public class CheckVolumeChanges : MonoBehaviour
     void StopMicrophone()
     {
         Microphone.End(_device);
+        _device = null;
     }
     float LevelMax()
     {
         float levelMax = 0;
         float[] waveData = new float[_sampleWindow];
-        int micPosition = Microphone.GetPosition(null) - (_sampleWindow + 1);
+        int micPosition = Microphone.GetPosition(_device) - (_sampleWindow + 1);
         if (micPosition < 0)
         {
             return 0;

@@ -122,5 +122,7 @@ public class ConversationTests
         Assert.InRange(CheckVolumeChanges.MicLoudness, 0.24f, 0.25f);
         App.Do("wait 2");
         Assert.Equal(0f, CheckVolumeChanges.MicLoudness);
+        App.Do("pause", "resume", "wait 0.1"); // the microphone starts again, hearing the tone anew
+        Assert.InRange(CheckVolumeChanges.MicLoudness, 0.24f, 0.25f);
     }
 }
