@@ -79,6 +79,7 @@ public class MicroPhoneChoose_Contorl : MonoBehaviour
             chosenMic = read;
         }else{
             File.WriteAllText(path,"0");
+            chosenMic = "0";
         }
     }
     

@@ -18,7 +18,7 @@ public class SettingsTests
     static void OpenMics(string saved, params (string, string)[] settings)
     {
         App.LogIn(settings: settings.Prepend(("STANDIN_MICS", "Mic A;Mic B")).ToArray());
-        File.WriteAllText(Micro, saved);
+        if (saved == null) File.Delete(Micro); else File.WriteAllText(Micro, saved);
         App.Open("Configs");
         App.Do("click BtnMicros");
     }
@@ -38,10 +38,13 @@ public class SettingsTests
     }
 
     [Fact]
-    public void SavedMicOutOfRangeFallsBackToTheFirstAndNoMicShowsTheError()
+    public void NoOrOutOfRangeSavedMicFallsBackToTheFirstAndNoMicShowsTheError()
     {
         string Listed() => Rows.childCount + " " + Sprite(0) + " " + File.ReadAllText(Micro);
-        OpenMics("2"); // no row has the saved index
+        OpenMics(null); // first run: nothing saved yet
+        Assert.Equal("2 Sprites/MicChosen 0", Listed());
+        File.WriteAllText(Micro, "2"); // no row has the saved index
+        App.Do("click BtnBack", "click BtnMicros");
         Assert.Equal("2 Sprites/MicChosen 0", Listed());
         File.WriteAllText(Micro, "5"); // past the device count
         App.Do("click BtnBack", "click BtnMicros");

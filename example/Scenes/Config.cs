@@ -46,6 +46,7 @@ namespace Example.Scenes
                 m.chosen = Art("MicChosen");
                 m.notChosen = Art("MicNotChosen");
                 m.chosenColor = new Color(0.64f, 0f, 0.44f);
+                m.chosenMic = ""; // as Unity serializes a string left empty in the inspector
                 m.objBtnTest = Btn("TestMicro", micros.transform, panel.With<TestMicro>(), "StartTest").gameObject;
             });
         }
