@@ -69,6 +69,7 @@ namespace Tests
             Assert.Equal("Gaming/EyesHappy", Art("EyeLeft"));
             Assert.Equal("Gaming/HeadFront", Art("IxnenoHead"));
             Assert.Equal(-1, App.Find("CameraMove").transform.position.x, 1);
+            Assert.Equal(-10, App.Find("Minimap Camera").transform.position.z); // it follows, keeping its depth
             Assert.True(App.Get<Animator>("CameraMove").GetBool("zoom"));
             Walk(-2, 0);
             Assert.Equal("Hide", App.Get<Animator>("InfoBox").firedTriggers.Last());

@@ -64,7 +64,7 @@ namespace Example.Scenes
             });
 
             MainCamera(Go("CameraMove", null, typeof(Animator), typeof(Gamification_CameraMove)).transform);
-            Go("Minimap Camera", null, typeof(Camera), typeof(Gamification_MinimapCamera));
+            Go("Minimap Camera", null, typeof(Camera), typeof(Gamification_MinimapCamera)).transform.position = new Vector3(0, 0, -10);
 
             GameObject hud = Ui("Canvas - HUD", null, typeof(Canvas));
             GameObject info = Ui("InfoBox", hud.transform, typeof(Animator));
