@@ -40,7 +40,7 @@ public class APICustomize : MonoBehaviour
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError){
                 Debug.LogError(www.error);
-                yield return new WaitForEndOfFrame();
+                yield return new WaitForSecondsRealtime(5f);
                 StartCoroutine(GetItensCustomize());
             }else{
                 string dataD = www.downloadHandler.text;
@@ -191,6 +191,7 @@ public class APICustomize : MonoBehaviour
                 if(basicResponse.status == 200){
                     SceneManager.LoadSceneAsync("SampleScene");
                 }else{
+                    yield return new WaitForSecondsRealtime(5f);
                     StartCoroutine(UpdateActualCor(newActual));
                 }
 

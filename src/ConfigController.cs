@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 public class ConfigController : MonoBehaviour
 {
     public GameObject allignBtns, allignMicros;
-    bool showMics;
+    bool showMics, leaving;
     void Start()
     {
         allignMicros.SetActive(false);
@@ -29,9 +29,10 @@ public class ConfigController : MonoBehaviour
             allignMicros.SetActive(false);
             showMics =false;
         }else{
-            // running is set only after the transition finishes loading, so a second tap before
-            // then can still queue another transition.
-            if(running==null){
+            // leaving is set at the first tap, so a second tap before the transition has loaded
+            // queues no other one.
+            if(running==null && !leaving){
+            leaving = true;
             SceneManager.LoadSceneAsync("Transition",LoadSceneMode.Additive).completed +=(AsyncOperation asyncOperation)=>{
                 GameObject.Find("Canvas - Transition").GetComponent<Transition_Controller>().StartLoadingScene("SampleScene");
                 running = StartCoroutine(WaitToDeactivateScene());

@@ -149,6 +149,7 @@ public class Conversation : MonoBehaviour
             using (var photo = new WWW(URL))
             {
                 yield return photo;
+                if (photo.error != null) yield break;
                 Sprite sprite = Sprite.Create(photo.texture, new Rect(0, 0, photo.texture.width, photo.texture.height), new Vector2(0, 0));
                 foreach (Image img in imgs)
                 {
@@ -311,9 +312,11 @@ public class Conversation : MonoBehaviour
             {
                 string result = www.downloadHandler.text;
                 int indexStart = result.IndexOf("custid=\"");
+                if (indexStart < 0) yield break;
                 string subStrZero = result;
                 subStrZero = subStrZero.Remove(0, indexStart + 8);
                 int indexFinish = subStrZero.IndexOf('\"' + ">" + '<');
+                if (indexFinish < 0) yield break;
                 subStrZero = subStrZero.Remove(indexFinish);
                 sessionID = subStrZero;
             }
@@ -336,7 +339,10 @@ public class Conversation : MonoBehaviour
         }
         ;
         WWWForm form = new WWWForm();
-        form.AddBinaryData("Arquivo", writeFile.getAudioFile("file://" + Application.persistentDataPath + "/tempAudio.wav").bytes);
+        using (WWW audioFile = writeFile.getAudioFile("file://" + Application.persistentDataPath + "/tempAudio.wav"))
+        {
+            form.AddBinaryData("Arquivo", audioFile.bytes);
+        }
         form.AddField("Modo", respostaIxneno.Modo);
         form.AddField("Matricula", PlayerPrefs.GetInt("IDMat"));
         form.AddField("IDUnidade", PlayerPrefs.GetInt("IDUnit"));
@@ -467,17 +473,19 @@ public class Conversation : MonoBehaviour
 
     IEnumerator LoadImage(string MediaUrl)
     {
-        UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl);
-        yield return request.SendWebRequest();
-        if (request.isNetworkError || request.isHttpError)
+        using (UnityWebRequest request = UnityWebRequestTexture.GetTexture(MediaUrl))
         {
-            Debug.Log(request.error);
-        }
-        else
-        {
-            Imagem.gameObject.SetActive(true);
-            Texture2D teste = ((DownloadHandlerTexture)request.downloadHandler).texture;
-            Imagem.sprite = Sprite.Create(teste, new Rect(0, 0, teste.width, teste.height), new Vector2(0, 0));
+            yield return request.SendWebRequest();
+            if (request.isNetworkError || request.isHttpError)
+            {
+                Debug.Log(request.error);
+            }
+            else
+            {
+                Imagem.gameObject.SetActive(true);
+                Texture2D teste = ((DownloadHandlerTexture)request.downloadHandler).texture;
+                Imagem.sprite = Sprite.Create(teste, new Rect(0, 0, teste.width, teste.height), new Vector2(0, 0));
+            }
         }
     }
 }

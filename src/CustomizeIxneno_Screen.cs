@@ -177,11 +177,13 @@ public class CustomizeIxneno_Screen : MonoBehaviour
         var www = new WWW(@"http://" + ReadingFile.iploc  + "/dorreDorResources/CustomizeIxneno/" + resources[group].prephrase + "_" +  resources[group].resources[which].resource + ".png");
         yield return www;
 
-        // assign the downloaded image to sprite
-        Sprite newSpr = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
-        foreach(UnityEngine.UI.Image img in resources[group].imgsToAffect){
-            img.sprite = newSpr;
-            img.color = new Color(1,1,1,1);
+        // assign the downloaded image to sprite; a failed download keeps the part as it is
+        if(string.IsNullOrEmpty(www.error)){
+            Sprite newSpr = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            foreach(UnityEngine.UI.Image img in resources[group].imgsToAffect){
+                img.sprite = newSpr;
+                img.color = new Color(1,1,1,1);
+            }
         }
         if(www != null){
             www.Dispose();

@@ -20,7 +20,7 @@ public class Flappy_Control : MonoBehaviour
 
     private void Awake()
     {
-        transform.rotation.Set(0, 0, -45, 0);
+        transform.rotation = Quaternion.Euler(0, 0, -45);
         StartCoroutine(WaitForStart());
     }
 

@@ -71,8 +71,10 @@ public class ObjectsRect : MonoBehaviour
     {
         // Automatic wrapping is skipped while snapping, because AdvanceObj is already called
         // there.
-        if(Input.GetMouseButtonDown(0))
+        if(Input.GetMouseButtonDown(0)){
             adjusting = false;
+            StopAllCoroutines();
+        }
         if(Input.GetMouseButtonUp(0)){
             StartCoroutine(AdjustToCenter());
         }

@@ -58,7 +58,7 @@ public class ReadParameters : MonoBehaviour
                 using (AndroidJavaObject intent = activity.Call<AndroidJavaObject>("getIntent"))
                 {
                     // 1) Deep link (app links / myapp://host/path?screen=...)
-                    AndroidJavaObject uri = intent.Call<AndroidJavaObject>("getData");
+                    using (AndroidJavaObject uri = intent.Call<AndroidJavaObject>("getData"))
                     // The deep-link query wins over the string extra.
                     if (uri != null)
                     {

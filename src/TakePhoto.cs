@@ -66,10 +66,13 @@ public class TakePhoto : MonoBehaviour
     /// </summary>
     public IEnumerator takePhoto()  // Start this Coroutine on some button click
     {
+        if (!camAvailable)
+            yield break;
         Texture2D snap = new Texture2D(webCamTexture.width, webCamTexture.height);
         snap.SetPixels(webCamTexture.GetPixels());
         snap.Apply();
         byte[] photo1 = snap.EncodeToPNG();
+        Destroy(snap);
 
         yield return new WaitForSecondsRealtime(0.5f);
 
@@ -77,6 +80,7 @@ public class TakePhoto : MonoBehaviour
         snap.SetPixels(webCamTexture.GetPixels());
         snap.Apply();
         byte[] photo2 = snap.EncodeToPNG();
+        Destroy(snap);
 
         yield return new WaitForSecondsRealtime(0.5f);
 
@@ -84,6 +88,7 @@ public class TakePhoto : MonoBehaviour
         snap.SetPixels(webCamTexture.GetPixels());
         snap.Apply();
         byte[] photo3 = snap.EncodeToPNG();
+        Destroy(snap);
 
         WWWForm formData = new WWWForm();
 

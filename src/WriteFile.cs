@@ -92,11 +92,13 @@ public class WriteFile : MonoBehaviour
     }
     public IEnumerator loadAudio()
     {
-        WWW request = getAudioFile("file://" + (Application.persistentDataPath + "/" + "tempAudio" + ".wav"));
-        yield return request;
-        audioLoaded = request.GetAudioClip();
-        Debug.Log(audioLoaded.length);
-        audioLoaded.name = "tempAudio.wav";
+        using (WWW request = getAudioFile("file://" + (Application.persistentDataPath + "/" + "tempAudio" + ".wav")))
+        {
+            yield return request;
+            audioLoaded = request.GetAudioClip();
+            Debug.Log(audioLoaded.length);
+            audioLoaded.name = "tempAudio.wav";
+        }
     }
     public WWW getAudioFile(string path)
     {
