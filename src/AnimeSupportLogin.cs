@@ -5,7 +5,7 @@ public class AnimeSupportLogin : MonoBehaviour
 {
     public void StartOpeningAnime()
     {
-        (GameObject.Find("Canvas - Login")).GetComponent<Animator>().SetTrigger("opening");
+        GameObject.Find("Canvas - Login").GetComponent<Animator>().SetTrigger("opening");
         // Only the Image component is removed, so the FirstBackGround object and its children
         // stay.
         Destroy(GameObject.Find("FirstBackGround").GetComponent<Image>());

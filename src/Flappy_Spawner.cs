@@ -54,7 +54,7 @@ public class Flappy_Spawner : MonoBehaviour
         perkSpeed = 0f;
         Flappy_Control.ended = true;
         objPlayerActive = Instantiate(playerPrefab);
-        objPlayerActive.transform.position = (Vector2) new Vector2(-6.5f, 0);
+        objPlayerActive.transform.position = new Vector2(-6.5f, 0);
         StartCoroutine(SpawnObjects());
 
         animeThis = this.GetComponent<Animator>();
@@ -165,7 +165,7 @@ public class Flappy_Spawner : MonoBehaviour
         GameObject.Find("Score").GetComponent<Text>().text = "You scored " + points + " points";
         // One coin per 80 points plus one per right answer. For example, 200 points with 2 right
         // answers gives 2 + 2 = 4 coins.
-        int coins = (int)(points / 80);
+        int coins = points / 80;
         coins += coinsObjs.Count;
         foreach(GameObject obj in coinsObjs)
         {
@@ -207,7 +207,7 @@ public class Flappy_Spawner : MonoBehaviour
 
         // The new player starts frozen again, and its first press sets ended back to false.
         objPlayerActive = Instantiate(playerPrefab);
-        objPlayerActive.transform.position = (Vector2)new Vector2(-6.5f, 0);
+        objPlayerActive.transform.position = new Vector2(-6.5f, 0);
     }
 
     #region AnswersQuestions

@@ -27,7 +27,7 @@ public class Gamification_PlayerMove : MonoBehaviour
     {
         instance = this;
         // Target starts at the spawn point so the character stays put until the first tap.
-        this.targetPosition = (Vector2)this.transform.position;
+        this.targetPosition = this.transform.position;
     }
     private void Start()
     {
@@ -57,7 +57,7 @@ public class Gamification_PlayerMove : MonoBehaviour
             // marker, which is removed after one second.
             if (CheckClick())
             {
-                targetPosition = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                targetPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 GameObject i = Instantiate(objModel);
                 i.transform.position = targetPosition;
                 Destroy(i, 1.0f);
@@ -74,7 +74,7 @@ public class Gamification_PlayerMove : MonoBehaviour
             }
             else
             {
-                Vector3 s = (Camera.main.ScreenToWorldPoint(Input.mousePosition));
+                Vector3 s = Camera.main.ScreenToWorldPoint(Input.mousePosition);
                 GameObject i = Instantiate(objModelCant);
                 i.transform.position = new Vector3(s.x, s.y,0);
                 Destroy(i, 1.0f);

@@ -46,7 +46,7 @@ public class TakePhoto : MonoBehaviour
         }
 
         // A 1280x720 feed gives 1.777..., so the fitter keeps a 16:9 shape.
-        float ratio = (float)webCamTexture.width / (float)webCamTexture.height; // 1
+        float ratio = (float)webCamTexture.width / webCamTexture.height; // 1
         fit.aspectRatio = ratio; // 2
 
         // Flips Y only when the device reports mirrored frames, undoing the mirror on screen.
