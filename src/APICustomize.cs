@@ -59,7 +59,7 @@ public class APICustomize : MonoBehaviour
                 }
 
             }
-        };
+        }
 
     }
 
@@ -94,7 +94,7 @@ public class APICustomize : MonoBehaviour
                 }
 
             }
-        };
+        }
 
     }
 
@@ -120,7 +120,7 @@ public class APICustomize : MonoBehaviour
                 checkdItens = true;
 
             }
-        };
+        }
     }
 
     public void BuyItem(string itemToBuy, int coinsValue){
@@ -155,7 +155,7 @@ public class APICustomize : MonoBehaviour
                 }
 
             }
-        };
+        }
     }
 
     public void UpdateActual(List<string> itens){
@@ -196,7 +196,7 @@ public class APICustomize : MonoBehaviour
                 }
 
             }
-        };
+        }
     }
 
 
@@ -222,7 +222,7 @@ public class APICustomize : MonoBehaviour
               
 
             }
-        };
+        }
     }
 
 

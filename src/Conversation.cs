@@ -313,8 +313,7 @@ public class Conversation : MonoBehaviour
                 string result = www.downloadHandler.text;
                 int indexStart = result.IndexOf("custid=\"");
                 if (indexStart < 0) yield break;
-                string subStrZero = result;
-                subStrZero = subStrZero.Remove(0, indexStart + 8);
+                string subStrZero = result.Remove(0, indexStart + 8);
                 int indexFinish = subStrZero.IndexOf('\"' + ">" + '<');
                 if (indexFinish < 0) yield break;
                 subStrZero = subStrZero.Remove(indexFinish);
@@ -337,7 +336,6 @@ public class Conversation : MonoBehaviour
             }
             yield return new WaitForEndOfFrame();
         }
-        ;
         WWWForm form = new WWWForm();
         using (WWW audioFile = writeFile.getAudioFile("file://" + Application.persistentDataPath + "/tempAudio.wav"))
         {
@@ -366,8 +364,7 @@ public class Conversation : MonoBehaviour
                     Debug.Log(lastResponse.TextoAudio);
                     if (lastResponse.TextoAudio.Contains("<image>"))
                     {
-                        string link_image = "";
-                        link_image = lastResponse.TextoAudio.Split('>')[1].Split('<')[0];
+                        string link_image = lastResponse.TextoAudio.Split('>')[1].Split('<')[0];
                         Debug.Log(link_image);
                         StartCoroutine(LoadImage(link_image));
                     }

@@ -202,7 +202,7 @@ public class OpenAp : MonoBehaviour
     }
     public void ShowUpdateScreen()
     {
-        GameObject screenUpdate = Instantiate(Resources.Load<GameObject>("UpdateScreen/UpdateScreen")); ;
+        GameObject screenUpdate = Instantiate(Resources.Load<GameObject>("UpdateScreen/UpdateScreen"));
         screenUpdate.transform.parent = GameObject.Find("Canvas").GetComponent<Transform>();
         screenUpdate.transform.localScale = new Vector3(1, 1, 1);
         RectTransform screenUpdateRect = screenUpdate.GetComponent<RectTransform>();
@@ -398,11 +398,10 @@ public class OpenAp : MonoBehaviour
         };
     }
 
-    IEnumerator openAppwait(string bundleidinsert)
+    IEnumerator openAppwait(string bundleid)
     {
 
         yield return new WaitForSecondsRealtime(0.75f);
-        string bundleid = bundleidinsert;
         string classN = "com.unity3d.player.UnityPlayerActivity";
 
         AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -429,12 +428,11 @@ public class OpenAp : MonoBehaviour
 
     }
 
-    IEnumerator openAppwait2(string bundleidinsert)
+    IEnumerator openAppwait2(string bundleid)
     {
 
         yield return new WaitForSecondsRealtime(0.75f);
         bool failed = false;
-        string bundleid = bundleidinsert;
         AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");

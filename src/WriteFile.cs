@@ -74,9 +74,8 @@ public class WriteFile : MonoBehaviour
             + idunit +";"
             + userType);
 
-        string theSource = dataUser;
         string file = getFile("login.txt");
-        System.IO.File.WriteAllText(file, theSource);
+        System.IO.File.WriteAllText(file, dataUser);
         Debug.Log(reference + ".dbo.;" + usuario + ";" + iplocal + ";" + idunit + ";" + userType);
         StartCoroutine(RobotData.RegisterRobotLogin(Convert.ToInt32(usuario), Convert.ToInt32(idunit),Convert.ToInt32(userType), senha, reference+".dbo.", CheckMicro()));
     }
