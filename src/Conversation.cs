@@ -129,8 +129,8 @@ public class Conversation : MonoBehaviour
 
     private string StrRemove(string str)
     {
-        string[] strZero = str.Split('_');
-        return strZero[strZero.Length - 1];
+        string[] parts = str.Split('_');
+        return parts[parts.Length - 1];
     }
 
     IEnumerator DownloadPhoto(string name, List<Image> imgs)
@@ -313,11 +313,11 @@ public class Conversation : MonoBehaviour
                 string result = www.downloadHandler.text;
                 int indexStart = result.IndexOf("custid=\"");
                 if (indexStart < 0) yield break;
-                string subStrZero = result.Remove(0, indexStart + 8);
-                int indexFinish = subStrZero.IndexOf('\"' + ">" + '<');
+                string custid = result.Remove(0, indexStart + 8);
+                int indexFinish = custid.IndexOf('\"' + ">" + '<');
                 if (indexFinish < 0) yield break;
-                subStrZero = subStrZero.Remove(indexFinish);
-                sessionID = subStrZero;
+                custid = custid.Remove(indexFinish);
+                sessionID = custid;
             }
         }
     }
@@ -444,8 +444,8 @@ public class Conversation : MonoBehaviour
                     List<float> ListSoundIndi = new List<float>();
                     ListSoundIndi.AddRange(soundFloatIndividual);
 
-                    int transform = 240000 - lastData;
-                    ListSoundIndi.RemoveRange(lastData, transform);
+                    int unusedSamples = 240000 - lastData;
+                    ListSoundIndi.RemoveRange(lastData, unusedSamples);
 
                     Debug.Log(ListSoundIndi.Count);
                     internalSample.AddRange(ListSoundIndi);
@@ -480,8 +480,8 @@ public class Conversation : MonoBehaviour
             else
             {
                 Imagem.gameObject.SetActive(true);
-                Texture2D teste = ((DownloadHandlerTexture)request.downloadHandler).texture;
-                Imagem.sprite = Sprite.Create(teste, new Rect(0, 0, teste.width, teste.height), new Vector2(0, 0));
+                Texture2D texture = ((DownloadHandlerTexture)request.downloadHandler).texture;
+                Imagem.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
             }
         }
     }

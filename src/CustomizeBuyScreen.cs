@@ -20,8 +20,8 @@ public class CustomizeBuyScreen : MonoBehaviour
         coinsValue = value;
         txtCoins_01.text = coinsValue.ToString();
         txtCoins_02.text = coinsValue.ToString();
-        CustomizeIxneno_Screen instance = CustomizeIxneno_Screen.instance;
-        if(coinsValue > instance.coins){
+        CustomizeIxneno_Screen customizeScreen = CustomizeIxneno_Screen.instance;
+        if(coinsValue > customizeScreen.coins){
             // cant buy
             transform.Find("BtnConfirm").GetComponent<UnityEngine.UI.Button>().interactable = false;
             outline.effectColor = Color.red;
@@ -34,8 +34,8 @@ public class CustomizeBuyScreen : MonoBehaviour
         }
     }
     public void Buy(){
-        CustomizeIxneno_Screen instance = CustomizeIxneno_Screen.instance;
-        if(coinsValue <= instance.coins){
+        CustomizeIxneno_Screen customizeScreen = CustomizeIxneno_Screen.instance;
+        if(coinsValue <= customizeScreen.coins){
             APICustomize.instance.BuyItem(nameResourceToBuy,coinsValue);
         }
     }

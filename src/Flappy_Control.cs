@@ -34,7 +34,7 @@ public class Flappy_Control : MonoBehaviour
         thisRigidbody = GetComponent<Rigidbody2D>();
         // The prefab's constraints are saved and restored on the first press. Until then position
         // and rotation are frozen so the bird hovers in place.
-        RigidbodyConstraints2D temp = thisRigidbody.constraints;
+        RigidbodyConstraints2D savedConstraints = thisRigidbody.constraints;
         thisRigidbody.constraints = RigidbodyConstraints2D.FreezeRotation | RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezePositionY;
         // Polls every frame for the first press. The same press also counts as the first flap in
         // Update.
@@ -42,7 +42,7 @@ public class Flappy_Control : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
         }
-        thisRigidbody.constraints = temp;
+        thisRigidbody.constraints = savedConstraints;
         GameObject.Find("Canvas - UI").GetComponent<Animator>().SetBool("started", true);
         started = true;
         ended = false;

@@ -21,9 +21,9 @@ public class Flappy_Spawner : MonoBehaviour
 
     public static Flappy_Spawner instance;
     /// <summary>
-    /// Statics read by every moving obstacle. speeed is reset to 1 when a round starts and on restart.
+    /// Statics read by every moving obstacle. speed is reset to 1 when a round starts and on restart.
     /// </summary>
-    public static float speeed = 1f;
+    public static float speed = 1f;
     public static float perkSpeed = 0f;
     public static float perkSlowMotion = 0f;
 
@@ -50,7 +50,7 @@ public class Flappy_Spawner : MonoBehaviour
     private void Start()
     {
         // Each round starts as RestartLevel leaves one: base speed, no perk, nothing moving before the first press.
-        speeed = 1f;
+        speed = 1f;
         perkSpeed = 0f;
         Flappy_Control.ended = true;
         objPlayerActive = Instantiate(playerPrefab);
@@ -86,9 +86,9 @@ public class Flappy_Spawner : MonoBehaviour
 
             // Speed climbs 1/30 per second and reaches the cap of 3 after about 60 seconds of
             // play.
-            if (speeed < 3f)
+            if (speed < 3f)
             {
-                speeed += Time.deltaTime / 30;
+                speed += Time.deltaTime / 30;
             }
         }
     }
@@ -106,7 +106,7 @@ public class Flappy_Spawner : MonoBehaviour
 
                 // Capped at 3. The pause between rows is 4 minus this value, so speed 1 gives 3
                 // seconds and speed 3 gives 1 second; slow motion lengthens it.
-                float timeToWait = 1 * speeed;
+                float timeToWait = 1 * speed;
 
                 if (timeToWait > 3)
                 {
@@ -195,7 +195,7 @@ public class Flappy_Spawner : MonoBehaviour
     public void RestartLevel()
     {
         Destroy(objPlayerActive);
-        speeed = 1f;
+        speed = 1f;
         Flappy_Pooling.instance.SetAllInactive();
         Flappy_Questions.instance.SetQuestionList();
         StopPlayingBlurParticle();

@@ -36,10 +36,10 @@ public class IxnenoSleep : MonoBehaviour
             yield return new WaitForEndOfFrame();
         }
     }
-    IEnumerator runAnimeGlass(string nameBase, string pasteName, int nbrframes, int startframe)
+    IEnumerator runAnimeGlass(string nameBase, string folderName, int endframe, int startframe)
     {
         int index = startframe;
-        while (index <= nbrframes)
+        while (index <= endframe)
         {
             string imageName;
 
@@ -56,17 +56,17 @@ public class IxnenoSleep : MonoBehaviour
                 imageName = nameBase + index.ToString();
             }
 
-            thisImg.sprite = Resources.Load<Sprite>("Mitsuku/" + pasteName + "/" + imageName);
+            thisImg.sprite = Resources.Load<Sprite>("Mitsuku/" + folderName + "/" + imageName);
             index++;
 
             yield return new WaitForSecondsRealtime(0.04f);
         }
 
     }
-    IEnumerator runAnimeGlassNegative(string nameBase, string pasteName, int nbrframes, int startframe)
+    IEnumerator runAnimeGlassNegative(string nameBase, string folderName, int endframe, int startframe)
     {
         int index = startframe;
-        while (index >= nbrframes)
+        while (index >= endframe)
         {
             string imageName;
 
@@ -83,7 +83,7 @@ public class IxnenoSleep : MonoBehaviour
                 imageName = nameBase + index.ToString();
             }
 
-            thisImg.sprite = Resources.Load<Sprite>("Mitsuku/" + pasteName + "/" + imageName);
+            thisImg.sprite = Resources.Load<Sprite>("Mitsuku/" + folderName + "/" + imageName);
             index--;
 
             yield return new WaitForSecondsRealtime(0.04f);

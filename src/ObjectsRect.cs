@@ -25,14 +25,14 @@ public class ObjectsRect : MonoBehaviour
         txtStatus = GameObject.Find("Status").GetComponent<Text>();
     }
     IEnumerator AdjustToCenter(){
-        Vector2 laspos = thisRect.anchoredPosition;
+        Vector2 lastPos = thisRect.anchoredPosition;
         // Starts above 15 so the loop waits until movement drops below 15 units per 0.15 s,
         // meaning the drag inertia has settled.
         float moveAmount = 99;
         while(moveAmount>15){
             yield return new WaitForSecondsRealtime(0.15f);
-            moveAmount = Vector2.Distance(laspos,thisRect.anchoredPosition);
-            laspos = thisRect.anchoredPosition;
+            moveAmount = Vector2.Distance(lastPos,thisRect.anchoredPosition);
+            lastPos = thisRect.anchoredPosition;
         }
 
         float yFactor = thisRect.anchoredPosition.y;

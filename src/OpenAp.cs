@@ -129,15 +129,15 @@ public class OpenAp : MonoBehaviour
     IEnumerator secondAwake()
     {
         GameObject thisCanvas = GameObject.Find("All");
-        WriteFile thisWiriteFile = GetComponent<WriteFile>();
+        WriteFile thisWriteFile = GetComponent<WriteFile>();
         if (!aluno)
         {
-            thisWiriteFile.checkFile();
+            thisWriteFile.checkFile();
         }
-        GameObject IxnenoSleep = GameObject.Find("IxnenoSleep");
-        if (IxnenoSleep != null)
+        GameObject ixnenoSleep = GameObject.Find("IxnenoSleep");
+        if (ixnenoSleep != null)
         {
-            IxnenoSleep.SetActive(false);
+            ixnenoSleep.SetActive(false);
         }
         if (aluno)
         {

@@ -17,7 +17,7 @@ public class WhackManager : MonoBehaviour
     public int storedPoints;
     public int killed;
     
-    Coroutine currentRuning;
+    Coroutine currentRunning;
 
     public bool isOver;
     public bool canPlay;
@@ -67,18 +67,18 @@ public class WhackManager : MonoBehaviour
             amtToAdd *= WhackSpawnManager.instance.waveCount;
         }
 
-        if (currentRuning == null)
+        if (currentRunning == null)
         {
-            currentRuning = StartCoroutine(slowAddPts(amtToAdd));
+            currentRunning = StartCoroutine(slowAddPts(amtToAdd));
         }
         else
         {
             // If a count-up is still running, jump to its target before starting the next one so
             // no points are lost.
-            StopCoroutine(currentRuning);
+            StopCoroutine(currentRunning);
             canvasAnim.SetBool("AddPts", false);
             points = storedPoints;
-            currentRuning = StartCoroutine(slowAddPts(amtToAdd));
+            currentRunning = StartCoroutine(slowAddPts(amtToAdd));
         }
         AdvanceWave();
     }
@@ -146,7 +146,7 @@ public class WhackManager : MonoBehaviour
         pointsTxt.text = storedPoints.ToString("00000");
         points = storedPoints;
         canvasAnim.SetBool("AddPts", false);
-        currentRuning = null;
+        currentRunning = null;
     }
 
 

@@ -70,9 +70,9 @@ public class WhackSpawnManager : MonoBehaviour
             spawners.AddRange(GetComponentsInChildren<WhackSpawner>());
 
         }
-        int max = Random.Range(0, spawners.Count);
+        int index = Random.Range(0, spawners.Count);
         // A busy slot ignores the request, so that tick spawns nothing.
-        spawners[max].SpawnEnemy();
+        spawners[index].SpawnEnemy();
     }
     
     public bool CanSpawn()

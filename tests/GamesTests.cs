@@ -165,14 +165,14 @@ namespace Tests
             int coins = Coins();
             Fly(200);
             int points = int.Parse(Text("Points"));
-            Assert.InRange(Flappy_Spawner.speeed, 1 + (points - 1) / 30f, 1 + points / 30f);
+            Assert.InRange(Flappy_Spawner.speed, 1 + (points - 1) / 30f, 1 + points / 30f);
             Answer(false);
             Fly(2);
             Assert.True(App.Get<ParticleSystem>("Particle Blur").isPlaying);
             Transform rock = GameObject.FindGameObjectsWithTag("FlappyLimit").Where(g => g.name.StartsWith("Rock")).OrderBy(g => g.transform.position.x).Last().transform;
             float x = rock.position.x;
             Fly(0.5f);
-            Assert.Equal((Flappy_Spawner.speeed + 0.75f) * 2.5f * 0.5f, x - rock.position.x, 1);
+            Assert.Equal((Flappy_Spawner.speed + 0.75f) * 2.5f * 0.5f, x - rock.position.x, 1);
             Fly(5);
             Assert.False(App.Get<ParticleSystem>("Particle Blur").isPlaying);
             Assert.Equal(0, Flappy_Spawner.perkSpeed);
@@ -183,7 +183,7 @@ namespace Tests
                 Fly(1);
                 if (Time.timeScale == 0) { Answer(true); rights++; }
             }
-            Assert.InRange(Flappy_Spawner.speeed, 3, 3.01);
+            Assert.InRange(Flappy_Spawner.speed, 3, 3.01);
             App.Do("release", "wait 5");
             Assert.Equal($"and received {rights + 1} coins!", Text("CoinsWon"));
             Assert.Equal(coins + rights + 1, Coins());
@@ -208,7 +208,7 @@ namespace Tests
             App.Do("wait 5", "click RetryBtn", "wait 1");
             Assert.False(App.Get<Animator>("Canvas - Ending").GetBool("end"));
             Assert.Equal("0", Text("Points"));
-            Assert.Equal(1, Flappy_Spawner.speeed);
+            Assert.Equal(1, Flappy_Spawner.speed);
             Assert.Equal(new Vector3(-6.5f, 0, 0), Bird.position);
             Assert.Equal(2, GameObject.FindGameObjectsWithTag("FlappyLimit").Length); // the limits, no rocks
             Fly(1.5f);
@@ -219,7 +219,7 @@ namespace Tests
 
             Walk(-5, 2);
             App.Do("click StartBtn", "wait 2");
-            Assert.Equal(1, Flappy_Spawner.speeed);
+            Assert.Equal(1, Flappy_Spawner.speed);
             Assert.Equal(new Vector3(-6.5f, 0, 0), Bird.position);
             Assert.Equal(2, GameObject.FindGameObjectsWithTag("FlappyLimit").Length); // nothing moves before the first press
         }
