@@ -37,7 +37,7 @@ public static class AndroidAppLauncher
         }
     }
 
-    // Opção 2: abrir com Activity específica
+    // Abrir com Activity específica
     public static bool LaunchAppActivity(string packageName, string activityName)
     {
         try

@@ -20,8 +20,7 @@ public class TakePhoto : MonoBehaviour
 
     void Awake()
     {
-        defaultBackground = background.texture; // 1
-                                                // 2
+        defaultBackground = background.texture;
         WebCamDevice[] devices = WebCamTexture.devices;
         // With no camera the flag stays false, Update returns early and the default background
         // stays shown.
@@ -32,11 +31,11 @@ public class TakePhoto : MonoBehaviour
 
         // Asks the first device for screen-sized frames; the camera may deliver another size, so
         // width and height are read back from the texture.
-        webCamTexture = new WebCamTexture(devices[0].name, Screen.width, Screen.height); // 3
-        webCamTexture.Play(); // 4
-        background.texture = webCamTexture; // 5 
+        webCamTexture = new WebCamTexture(devices[0].name, Screen.width, Screen.height);
+        webCamTexture.Play();
+        background.texture = webCamTexture;
 
-        camAvailable = true; // 6
+        camAvailable = true;
     }
 
     void Update()
@@ -46,14 +45,14 @@ public class TakePhoto : MonoBehaviour
         }
 
         // A 1280x720 feed gives 1.777..., so the fitter keeps a 16:9 shape.
-        float ratio = (float)webCamTexture.width / webCamTexture.height; // 1
-        fit.aspectRatio = ratio; // 2
+        float ratio = (float)webCamTexture.width / webCamTexture.height;
+        fit.aspectRatio = ratio;
 
         // Flips Y only when the device reports mirrored frames, undoing the mirror on screen.
-        float scaleY = webCamTexture.videoVerticallyMirrored ? -1f : 1f; // 3
+        float scaleY = webCamTexture.videoVerticallyMirrored ? -1f : 1f;
         background.rectTransform.localScale = new Vector3(1f, scaleY, 1f);
 
-        background.rectTransform.localEulerAngles = new Vector3(0, 0, 0); // 4
+        background.rectTransform.localEulerAngles = new Vector3(0, 0, 0);
     }
 
     public void CorTakePhoto()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>The conversation scene (J13-J15, J28).</summary>
+/// <summary>The conversation scene.</summary>
 public class ConversationTests
 {
     /// <summary>A WAV for the microphones: 440 Hz at half scale.</summary>

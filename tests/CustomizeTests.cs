@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>The customize scene (J16-J19). 1001's profile lives on across tests: coins are read from the
+/// <summary>The customize scene. 1001's profile lives on across tests: coins are read from the
 /// server; one test buys, one saves.</summary>
 public class CustomizeTests
 {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The games map (J23), the flyer game (J24) and the virus game (J25).</summary>
+    /// <summary>The games map, the flyer game and the virus game.</summary>
     public class GamesTests
     {
         static void Walk(float x, float y, int wait = 3)

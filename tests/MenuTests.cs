@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The main menu (J5-J12) and the face photo on the Login scene (J27).</summary>
+    /// <summary>The main menu and the face photo on the Login scene.</summary>
     public class MenuTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>The settings scene (J20-J22).</summary>
+/// <summary>The settings scene.</summary>
 public class SettingsTests
 {
     static string Micro => Path.Combine(App.Data, "micro.txt");

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Start routing, login, logout and session expiry (J1-J4).</summary>
+    /// <summary>Start routing, login, logout and session expiry.</summary>
     public class StartTests
     {
         [Fact]
