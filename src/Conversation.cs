@@ -444,7 +444,7 @@ public class Conversation : MonoBehaviour
                     List<float> ListSoundIndi = new List<float>();
                     ListSoundIndi.AddRange(soundFloatIndividual);
 
-                    int unusedSamples = 240000 - lastData;
+                    int unusedSamples = finalFrequency * 10 - lastData;
                     ListSoundIndi.RemoveRange(lastData, unusedSamples);
 
                     Debug.Log(ListSoundIndi.Count);
